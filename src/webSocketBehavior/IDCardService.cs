@@ -337,7 +337,7 @@ namespace webSocketBehavior
                         }
                         catch (Exception ex)
                         {
-                            SendResponse_ReadCard((string)jsonObject["Command"], "", "", "", null, "", RDDll.ErrorCode);
+                            SendResponse_ReadCard("ReadIDCardR", "", "", "", null, "", RDDll.ErrorCode);
                             return;
                         }
 
