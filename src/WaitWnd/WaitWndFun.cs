@@ -7,6 +7,7 @@ namespace WaitWnd
 
         private VELTEVIK.FrmLoading loadingForm = null;
         System.Threading.Thread loadthread = null;
+        System.Threading.ManualResetEvent loadingShown = new System.Threading.ManualResetEvent(false);
 
         public void Show()
         {
@@ -29,6 +30,10 @@ namespace WaitWnd
         {
             VELTEVIK.@global.formSetting.Enabled = true;
 
+            // The work may end before the loading thread has shown its form: wait for it, so that
+            // the form that Show opened is the one closed here.
+            if (null != loadthread)
+                loadingShown.WaitOne();
             if (null != loadingForm)
             {
                 // The form belongs to the loading thread, so closing must be marshalled to it with
@@ -42,6 +47,7 @@ namespace WaitWnd
         void LoadingProcessEx()
         {
             loadingForm = new VELTEVIK.FrmLoading();
+            loadingForm.Shown += delegate { loadingShown.Set(); };
             loadingForm.ShowDialog();
         }
 
@@ -49,6 +55,7 @@ namespace WaitWnd
         {
             Form f = parent as Form;
             loadingForm = new VELTEVIK.FrmLoading(f);
+            loadingForm.Shown += delegate { loadingShown.Set(); };
             loadingForm.ShowDialog();
         }
     }
