@@ -23,7 +23,6 @@ namespace SpringCard.PCSC
         /// </summary>
         public void StartMonitor(StatusChangeCallback callback)
         {
-            StopMonitor();
             running = true;
             monitor = new Thread(() => Watch(callback)) { IsBackground = true };
             monitor.Start();
@@ -32,9 +31,8 @@ namespace SpringCard.PCSC
         public void StopMonitor()
         {
             running = false;
-            if (monitor != null && monitor.ManagedThreadId != Thread.CurrentThread.ManagedThreadId)
+            if (monitor != null)
                 monitor.Join();
-            monitor = null;
         }
 
         void Watch(StatusChangeCallback callback)
