@@ -68,8 +68,7 @@ namespace RDNIDLib
         }
 
         /// <summary>
-        /// Only the code from the last call is kept, so a failure from openNIDLibRD can be
-        /// overwritten by a later success.
+        /// Returns the code of the first call that fails; the calls after it are skipped.
         /// </summary>
         public static int OpenNIDLib(string LICfile)
         {
@@ -78,9 +77,10 @@ namespace RDNIDLib
             int errCode = RDNIDWRAPPER.RDNID.openNIDLibRD(mFile);
             // attachLibZD needs this handle, so the handle must be fetched after the library is
             // opened.
-            errCode= RDNIDWRAPPER.RDNID.getNIDLibHandleDD(ref mNIDLibHandle);
+            if (errCode == 0)
+                errCode= RDNIDWRAPPER.RDNID.getNIDLibHandleDD(ref mNIDLibHandle);
             //attach Lib Zero Driver
-            if (VELTEVIK.@global.ZDDll_Exists)
+            if (errCode == 0 && VELTEVIK.@global.ZDDll_Exists)
             {
                 errCode = RDNIDWRAPPER.RDNID.attachLibZD(mNIDLibHandle);
             }
