@@ -128,6 +128,7 @@ namespace RDNIDLib
                         {
                             newlist0[TargetReader] = slist[i];
                             TargetReader = TargetReader + 1;
+                            break;
                         }
                     }
                 }

@@ -17,7 +17,7 @@ namespace VELTEVIK
         public static bool ZDDll_Exists = false;
         public static byte[] NIDData;
         public static string Global_Readername = null;
-        // Lowercase parts of the supported reader names; no two entries may match one name.
+        // Lowercase parts of the supported reader names.
         public static string[] WhiteList = { "acs" };
 
         // WebSocket session

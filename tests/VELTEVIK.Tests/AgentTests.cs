@@ -60,14 +60,26 @@ namespace VELTEVIK.Tests
             }
         }
 
-        [Fact]
-        public void ReaderListHoldsOnlyWhiteListedReaders()
+        /// <param name="whiteList">The white list, space-separated; "acs acr" matches each ACS ACR39U reader twice.</param>
+        [Theory]
+        [InlineData("acs")]
+        [InlineData("acs acr")]
+        public void ReaderListHoldsOnlyWhiteListedReaders(string whiteList)
         {
-            using (Page page = new Page())
+            string[] kept = global.WhiteList;
+            global.WhiteList = whiteList.Split(' ');
+            try
             {
-                JObject list = page.Ask(new { Command = "GetReaderList" }, "GetReaderListR");
-                Assert.Equal(new[] { AgentFixture.Reader, AgentFixture.EmptyReader }, list["ReaderList"].ToObject<string[]>());
-                Assert.Equal(2, (int)list["ErrorCode"]);
+                using (Page page = new Page())
+                {
+                    JObject list = page.Ask(new { Command = "GetReaderList" }, "GetReaderListR");
+                    Assert.Equal(new[] { AgentFixture.Reader, AgentFixture.EmptyReader }, list["ReaderList"].ToObject<string[]>());
+                    Assert.Equal(2, (int)list["ErrorCode"]);
+                }
+            }
+            finally
+            {
+                global.WhiteList = kept;
             }
         }
 
