@@ -337,7 +337,7 @@ namespace webSocketBehavior
                         }
                         catch (Exception ex)
                         {
-                            SendResponse_ReadCard("ReadIDCardR", "", "", "", null, "", RDDll.ErrorCode);
+                            SendResponse_ReadCard("ReadIDCardR", "", "", "", null, "", -13);
                             return;
                         }
 

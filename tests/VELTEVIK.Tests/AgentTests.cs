@@ -197,7 +197,7 @@ namespace VELTEVIK.Tests
         {
             using (Page page = new Page())
             {
-                page.Ask(new { Command = "ReadIDCard" }, "ReadIDCardR");
+                Assert.Equal(-13, (int)page.Ask(new { Command = "ReadIDCard" }, "ReadIDCardR")["ErrorCode"]);
                 Select(page, AgentFixture.Reader);
                 Assert.Equal("1234567890121", (string)page.Ask(ReadCommand(true), "ReadIDCardR")["IDNumber"]);
             }
