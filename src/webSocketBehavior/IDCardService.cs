@@ -189,6 +189,7 @@ namespace webSocketBehavior
                         };
                     var _addJSON = (JsonConvert.SerializeObject(_addDLL));
                     Send(_addJSON);
+                    return;
                 }
 
                 try
@@ -214,33 +215,32 @@ namespace webSocketBehavior
                         AutoReadOption += 8;
                     if (global.AtextOption == true)
                         AutoReadOption += 16;
-
-                    if (!global.Z_Mode)
-                        _addDLL = new
-                        {
-                            Command = "SetAutoReadOptionsR",
-                            AutoRead = global.Autoread,
-                            IDNumberRead = global.IDNumberOption,
-                            IDTextRead = global.TextOption,
-                            IDPhotoRead = global.PhotoOption,
-                            IDATextRead = global.AtextOption,
-                            ErrorCode = 0
-                        };
-                    if (global.Z_Mode)
-                        _addDLL = new
-                        {
-                            Command = "SetAutoReadOptionsR",
-                            AutoRead = global.Autoread,
-                            IDNumberRead = global.IDNumberOption,
-                            IDTextRead = global.TextOption,
-                            IDPhotoRead = global.PhotoOption,
-                            IDSTextRead = global.StextOption,
-                            IDATextRead = global.AtextOption,
-                            ErrorCode = 0
-                        };
-                    var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                    Send(_addJSON);
                 }
+
+                if (!global.Z_Mode)
+                    _addDLL = new
+                    {
+                        Command = "SetAutoReadOptionsR",
+                        AutoRead = global.Autoread,
+                        IDNumberRead = global.IDNumberOption,
+                        IDTextRead = global.TextOption,
+                        IDPhotoRead = global.PhotoOption,
+                        IDATextRead = global.AtextOption,
+                        ErrorCode = 0
+                    };
+                if (global.Z_Mode)
+                    _addDLL = new
+                    {
+                        Command = "SetAutoReadOptionsR",
+                        AutoRead = global.Autoread,
+                        IDNumberRead = global.IDNumberOption,
+                        IDTextRead = global.TextOption,
+                        IDPhotoRead = global.PhotoOption,
+                        IDSTextRead = global.StextOption,
+                        IDATextRead = global.AtextOption,
+                        ErrorCode = 0
+                    };
+                Send(JsonConvert.SerializeObject(_addDLL));
             }
 
 
