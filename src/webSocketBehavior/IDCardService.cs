@@ -486,7 +486,7 @@ namespace webSocketBehavior
                             NIDNumber = "";
                         }
 
-                        if (RDDll.ErrorCode != 0)
+                        if (RDDll.ErrorCode != 0 || NIDAText == null)
                         {
                             RDDll.disconnectCard();
                             RDDll.deselectReader();
@@ -515,7 +515,7 @@ namespace webSocketBehavior
                             NIDNumber = "";
                         }
 
-                        if (RDDll.ErrorCode != 0)
+                        if (RDDll.ErrorCode != 0 || NIDText == null)
                         {
                             RDDll.disconnectCard();
                             RDDll.deselectReader();
@@ -526,7 +526,7 @@ namespace webSocketBehavior
                     {
                         NIDNumber = ReadNID_Number(message);
 
-                        if (RDDll.ErrorCode != 0)
+                        if (RDDll.ErrorCode != 0 || NIDNumber == null)
                         {
                             RDDll.disconnectCard();
                             RDDll.deselectReader();
@@ -550,7 +550,7 @@ namespace webSocketBehavior
                         if (global.Z_Mode)
                         {
                             DataStext = ReadNID_SText(message);
-                            if (RDDll.ErrorCode != 0)
+                            if (RDDll.ErrorCode != 0 || DataStext == null)
                             {
                                 RDDll.disconnectCard();
                                 RDDll.deselectReader();
