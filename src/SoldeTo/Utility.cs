@@ -24,7 +24,7 @@ namespace SoldeTo
 		{
 			for (int i = 0; i < s.Length; i++)
 				if (!Char.IsDigit(s[i])) return false;
-			return true;
+			return s.Length > 0;
 		}
 
 		/// Version
