@@ -91,16 +91,14 @@ namespace webSocketBehavior
                         global.Z_Mode = true;
                         Message = "Z";
                         var _addDLL = new { Command = "SetAgentModeR", AgentMode = Message, ErrorCode = 0 };
-                        var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                        Send(_addJSON);
+                        Send(JsonConvert.SerializeObject(_addDLL));
                     }
                     else
                     {
                         global.Z_Mode = false;
                         Message = "N";
                         var _addDLL = new { Command = "SetAgentModeR", AgentMode = Message, ErrorCode = -1 };
-                        var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                        Send(_addJSON);
+                        Send(JsonConvert.SerializeObject(_addDLL));
                     }
                 }
                 else
@@ -109,8 +107,7 @@ namespace webSocketBehavior
                     Message = "N";
                     global.Z_Mode = false;
                     var _addDLL = new { Command = "SetAgentModeR", AgentMode = Message, ErrorCode = 0 };
-                    var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                    Send(_addJSON);
+                    Send(JsonConvert.SerializeObject(_addDLL));
                 }
             }
 
@@ -141,8 +138,7 @@ namespace webSocketBehavior
                         IDATextRead = global.AtextOption,
                         ErrorCode = 0
                     };
-                var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                Send(_addJSON);
+                Send(JsonConvert.SerializeObject(_addDLL));
             }
 
             //Set Autoread Conditional
@@ -187,8 +183,7 @@ namespace webSocketBehavior
                             IDATextRead = global.AtextOption,
                             ErrorCode = -13
                         };
-                    var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                    Send(_addJSON);
+                    Send(JsonConvert.SerializeObject(_addDLL));
                     return;
                 }
 
@@ -246,12 +241,10 @@ namespace webSocketBehavior
 
             if ((string)jsonObject["Command"] == "GetReaderList")
             {
-                string[] readerList;
-                readerList = RDDll.getReaderListRD(); //Call DLL(RDNIDLib.dll)
+                string[] readerList = RDDll.getReaderListRD(); //Call DLL(RDNIDLib.dll)
 
                 var _addDLL = new { Command = "GetReaderListR", ReaderList = readerList, ErrorCode = RDDll.ErrorCode };
-                var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                Send(_addJSON);
+                Send(JsonConvert.SerializeObject(_addDLL));
 
             }
 
@@ -260,7 +253,6 @@ namespace webSocketBehavior
                 object _addDLL = null;
                 if (!selectBusy_flag)
                 {
-                    string _addJSON;
                     selectBusy_flag = true;
 
                     if (!global.autoReading_flag)
@@ -274,17 +266,15 @@ namespace webSocketBehavior
                             if (global.Global_Readername == "")
                             {
                                 _addDLL = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = -13 };
-                                _addJSON = (JsonConvert.SerializeObject(_addDLL));
                                 selectBusy_flag = false;
-                                Send(_addJSON);
+                                Send(JsonConvert.SerializeObject(_addDLL));
                                 return;
                             }
                         }
                         catch (Exception ex)
                         {
                             _addDLL = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = -13 };
-                            _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                            Send(_addJSON);
+                            Send(JsonConvert.SerializeObject(_addDLL));
 
                             selectBusy_flag = false;
                             return;
@@ -296,8 +286,7 @@ namespace webSocketBehavior
 
 
                         _addDLL = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = _RetCode };
-                        _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                        Send(_addJSON);
+                        Send(JsonConvert.SerializeObject(_addDLL));
 
 
                     }
@@ -305,8 +294,7 @@ namespace webSocketBehavior
                     {
                         selectBusy_flag = false;
                         _addDLL = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = -19 };
-                        _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                        Send(_addJSON);
+                        Send(JsonConvert.SerializeObject(_addDLL));
                     }
                     selectBusy_flag = false;
                 }
@@ -367,8 +355,7 @@ namespace webSocketBehavior
                 RDDll.OpenNIDLib(Application.StartupPath + "\\RDNIDLib.DLW");
 
                 var _addDLL = new { Command = "UpdateLicenseFileR", ErrorCode = licResult };
-                var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                Send(_addJSON);
+                Send(JsonConvert.SerializeObject(_addDLL));
             }
 
             if ((string)jsonObject["Command"] == "GetLicenseInfo")
@@ -376,8 +363,7 @@ namespace webSocketBehavior
                 string licenseInfo = RDDll.GetLicenseInfoRD();
 
                 var _addDLL = new { Command = "GetLicenseInfoR", LicenseInfo = licenseInfo, ErrorCode = RDDll.ErrorCode };
-                var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                Send(_addJSON);
+                Send(JsonConvert.SerializeObject(_addDLL));
             }
 
             if ((string)jsonObject["Command"] == "GetSoftwareInfo")
@@ -399,8 +385,7 @@ namespace webSocketBehavior
                     };
 
 
-                var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                Send(_addJSON);
+                Send(JsonConvert.SerializeObject(_addDLL));
             }
 
             if ((string)jsonObject["Command"] == "GetReaderID")
@@ -409,14 +394,12 @@ namespace webSocketBehavior
                 {
                     string readerID = RDDll.GetRidDD();
                     var _addDLL = new { Command = "GetReaderIDR", ReaderID = readerID, ErrorCode = RDDll.ErrorCode };
-                    var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                    Send(_addJSON);
+                    Send(JsonConvert.SerializeObject(_addDLL));
                 }
                 else
                 {
                     var _addDLL = new { Command = "GetReaderIDR", ReaderID = "", ErrorCode = -3 };
-                    var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                    Send(_addJSON);
+                    Send(JsonConvert.SerializeObject(_addDLL));
                 }
             }
 
@@ -604,8 +587,7 @@ namespace webSocketBehavior
 
         private string ReadNID_Number(string message)
         {
-            string NIDnumber = "";
-            NIDnumber = RDDll.getNIDNumber();
+            string NIDnumber = RDDll.getNIDNumber();
             if (RDDll.ErrorCode != 0)
             {
                 _myTimer.StopTimer();
@@ -628,8 +610,7 @@ namespace webSocketBehavior
 
         private string ReadNID_Text(string message)
         {
-            string NIDtext = "";
-            NIDtext = RDDll.GetNIDData();
+            string NIDtext = RDDll.GetNIDData();
             if (RDDll.ErrorCode != 0)
             {
                 _myTimer.StopTimer();
@@ -652,8 +633,7 @@ namespace webSocketBehavior
 
         private byte[] ReadNID_Photo(string message)
         {
-            byte[] photo = null;
-            photo = RDDll.GetNIDPicture();
+            byte[] photo = RDDll.GetNIDPicture();
 
             if (RDDll.ErrorCode != 0)
             {
@@ -677,8 +657,7 @@ namespace webSocketBehavior
 
         private string ReadNID_SText(string message)
         {
-            string stext = "";
-            stext = RDDll.GetSTextZD();
+            string stext = RDDll.GetSTextZD();
 
             if (RDDll.ErrorCode != 0)
             {
@@ -702,8 +681,7 @@ namespace webSocketBehavior
 
         private string ReadNID_AText(string message)
         {
-            string atext = "";
-            atext = RDDll.GetAText();
+            string atext = RDDll.GetAText();
 
             if (RDDll.ErrorCode != 0)
             {
@@ -730,8 +708,7 @@ namespace webSocketBehavior
             try
             {
                 var _addDLL = new { Command = "CardStatusChangeE", ReaderName = readerName, Cardstatus = Cardstatus };
-                var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                Send(_addJSON);
+                Send(JsonConvert.SerializeObject(_addDLL));
             }
             catch (Exception ex)
             {
@@ -744,8 +721,7 @@ namespace webSocketBehavior
             try
             {
                 var _addDLL = new { Command = "AutoSelectReaderE", ReaderName = readerName, intCardInsert = intCardInsert };
-                var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-                Send(_addJSON);
+                Send(JsonConvert.SerializeObject(_addDLL));
             }
             catch (Exception ex)
             {
@@ -790,8 +766,7 @@ namespace webSocketBehavior
                     ErrorCode = errorCode
                 };
 
-            var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-            Send(_addJSON);
+            Send(JsonConvert.SerializeObject(_addDLL));
 
             if (CMDName == "ReadIDCardR")
                 readerBusy_flag = false;
@@ -818,16 +793,14 @@ namespace webSocketBehavior
                 _ProductName = "VELTEVIK Agent" + " " + SoldeTo.Utility.GetProductVersion();
             }
             var _addDLL = new { Command = "AgentStatusE", ProductName = _ProductName, ASTatus = status };
-            var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-            Send(_addJSON);
+            Send(JsonConvert.SerializeObject(_addDLL));
         }
 
         public void OnCardLoadProgress(int progress, int status)
         {
             _Progress = progress;
             var _addDLL = new { Command = "ReadingProgressE", Progress = progress, ASTatus = status };
-            var _addJSON = (JsonConvert.SerializeObject(_addDLL));
-            Send(_addJSON);
+            Send(JsonConvert.SerializeObject(_addDLL));
             if (global.debugFlag)
                 Console.WriteLine("LoadProgress: " + progress.ToString() + "%");
         }
