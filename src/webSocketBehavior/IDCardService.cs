@@ -90,15 +90,15 @@ namespace webSocketBehavior
                     {
                         global.Z_Mode = true;
                         Message = "Z";
-                        var _addDLL = new { Command = "SetAgentModeR", AgentMode = Message, ErrorCode = 0 };
-                        Send(JsonConvert.SerializeObject(_addDLL));
+                        var response = new { Command = "SetAgentModeR", AgentMode = Message, ErrorCode = 0 };
+                        Send(JsonConvert.SerializeObject(response));
                     }
                     else
                     {
                         global.Z_Mode = false;
                         Message = "N";
-                        var _addDLL = new { Command = "SetAgentModeR", AgentMode = Message, ErrorCode = -1 };
-                        Send(JsonConvert.SerializeObject(_addDLL));
+                        var response = new { Command = "SetAgentModeR", AgentMode = Message, ErrorCode = -1 };
+                        Send(JsonConvert.SerializeObject(response));
                     }
                 }
                 else
@@ -106,17 +106,17 @@ namespace webSocketBehavior
                     global.html_Mode = "N";
                     Message = "N";
                     global.Z_Mode = false;
-                    var _addDLL = new { Command = "SetAgentModeR", AgentMode = Message, ErrorCode = 0 };
-                    Send(JsonConvert.SerializeObject(_addDLL));
+                    var response = new { Command = "SetAgentModeR", AgentMode = Message, ErrorCode = 0 };
+                    Send(JsonConvert.SerializeObject(response));
                 }
             }
 
             //Get Autoread Conditional
             if ((string)jsonObject["Command"] == "GetAutoReadOptions")
             {
-                object _addDLL = null;
+                object response = null;
                 if (!global.Z_Mode)
-                    _addDLL = new
+                    response = new
                     {
                         Command = "GetAutoReadOptionsR",
                         AutoRead = global.Autoread,
@@ -127,7 +127,7 @@ namespace webSocketBehavior
                         ErrorCode = 0
                     };
                 if (global.Z_Mode)
-                    _addDLL = new
+                    response = new
                     {
                         Command = "GetAutoReadOptionsR",
                         AutoRead = global.Autoread,
@@ -138,13 +138,13 @@ namespace webSocketBehavior
                         IDATextRead = global.AtextOption,
                         ErrorCode = 0
                     };
-                Send(JsonConvert.SerializeObject(_addDLL));
+                Send(JsonConvert.SerializeObject(response));
             }
 
             //Set Autoread Conditional
             if ((string)jsonObject["Command"] == "SetAutoReadOptions")
             {
-                object _addDLL = null;
+                object response = null;
 
                 IDS_reader_list = global.gl_reader_list;
 
@@ -161,7 +161,7 @@ namespace webSocketBehavior
                 {
                     //ระบบ อาจมีการ Call ซ้ำๆ จะทำให้เกิด ERROR เพราะ Autoread ถูกปิดไปแล้ว
                     if (!global.Z_Mode)
-                        _addDLL = new
+                        response = new
                         {
                             Command = "SetAutoReadOptionsR",
                             AutoRead = global.Autoread,
@@ -172,7 +172,7 @@ namespace webSocketBehavior
                             ErrorCode = -13
                         };
                     if (global.Z_Mode)
-                        _addDLL = new
+                        response = new
                         {
                             Command = "SetAutoReadOptionsR",
                             AutoRead = global.Autoread,
@@ -183,7 +183,7 @@ namespace webSocketBehavior
                             IDATextRead = global.AtextOption,
                             ErrorCode = -13
                         };
-                    Send(JsonConvert.SerializeObject(_addDLL));
+                    Send(JsonConvert.SerializeObject(response));
                     return;
                 }
 
@@ -213,7 +213,7 @@ namespace webSocketBehavior
                 }
 
                 if (!global.Z_Mode)
-                    _addDLL = new
+                    response = new
                     {
                         Command = "SetAutoReadOptionsR",
                         AutoRead = global.Autoread,
@@ -224,7 +224,7 @@ namespace webSocketBehavior
                         ErrorCode = 0
                     };
                 if (global.Z_Mode)
-                    _addDLL = new
+                    response = new
                     {
                         Command = "SetAutoReadOptionsR",
                         AutoRead = global.Autoread,
@@ -235,7 +235,7 @@ namespace webSocketBehavior
                         IDATextRead = global.AtextOption,
                         ErrorCode = 0
                     };
-                Send(JsonConvert.SerializeObject(_addDLL));
+                Send(JsonConvert.SerializeObject(response));
             }
 
 
@@ -243,14 +243,14 @@ namespace webSocketBehavior
             {
                 string[] readerList = RDDll.getReaderListRD(); //Call DLL(RDNIDLib.dll)
 
-                var _addDLL = new { Command = "GetReaderListR", ReaderList = readerList, ErrorCode = RDDll.ErrorCode };
-                Send(JsonConvert.SerializeObject(_addDLL));
+                var response = new { Command = "GetReaderListR", ReaderList = readerList, ErrorCode = RDDll.ErrorCode };
+                Send(JsonConvert.SerializeObject(response));
 
             }
 
             if ((string)jsonObject["Command"] == "SelectReader")
             {
-                object _addDLL = null;
+                object response = null;
                 if (!selectBusy_flag)
                 {
                     selectBusy_flag = true;
@@ -265,16 +265,16 @@ namespace webSocketBehavior
                             global.Global_Readername = (string)jsonObject["ReaderName"];
                             if (global.Global_Readername == "")
                             {
-                                _addDLL = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = -13 };
+                                response = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = -13 };
                                 selectBusy_flag = false;
-                                Send(JsonConvert.SerializeObject(_addDLL));
+                                Send(JsonConvert.SerializeObject(response));
                                 return;
                             }
                         }
                         catch (Exception ex)
                         {
-                            _addDLL = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = -13 };
-                            Send(JsonConvert.SerializeObject(_addDLL));
+                            response = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = -13 };
+                            Send(JsonConvert.SerializeObject(response));
 
                             selectBusy_flag = false;
                             return;
@@ -285,16 +285,16 @@ namespace webSocketBehavior
                         _RetCode = (Int32)(result);
 
 
-                        _addDLL = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = _RetCode };
-                        Send(JsonConvert.SerializeObject(_addDLL));
+                        response = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = _RetCode };
+                        Send(JsonConvert.SerializeObject(response));
 
 
                     }
                     else
                     {
                         selectBusy_flag = false;
-                        _addDLL = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = -19 };
-                        Send(JsonConvert.SerializeObject(_addDLL));
+                        response = new { Command = "SelectReaderR", ReaderName = global.Global_Readername, ErrorCode = -19 };
+                        Send(JsonConvert.SerializeObject(response));
                     }
                     selectBusy_flag = false;
                 }
@@ -354,30 +354,30 @@ namespace webSocketBehavior
                 RDDll.CloseNIDLib();
                 RDDll.OpenNIDLib(Application.StartupPath + "\\RDNIDLib.DLW");
 
-                var _addDLL = new { Command = "UpdateLicenseFileR", ErrorCode = licResult };
-                Send(JsonConvert.SerializeObject(_addDLL));
+                var response = new { Command = "UpdateLicenseFileR", ErrorCode = licResult };
+                Send(JsonConvert.SerializeObject(response));
             }
 
             if ((string)jsonObject["Command"] == "GetLicenseInfo")
             {
                 string licenseInfo = RDDll.GetLicenseInfoRD();
 
-                var _addDLL = new { Command = "GetLicenseInfoR", LicenseInfo = licenseInfo, ErrorCode = RDDll.ErrorCode };
-                Send(JsonConvert.SerializeObject(_addDLL));
+                var response = new { Command = "GetLicenseInfoR", LicenseInfo = licenseInfo, ErrorCode = RDDll.ErrorCode };
+                Send(JsonConvert.SerializeObject(response));
             }
 
             if ((string)jsonObject["Command"] == "GetSoftwareInfo")
             {
-                object _addDLL = null;
+                object response = null;
                 if (!global.Z_Mode)
-                    _addDLL = new
+                    response = new
                     {
                         Command = "GetSoftwareInfoR",
                         SoftwareInfo = RDDll.GetSoftwareInfoRD() + "#" + SoldeTo.Utility.GetProductname() + " " + SoldeTo.Utility.GetProductVersion(),
                         ErrorCode = RDDll.ErrorCode
                     };
                 if (global.Z_Mode)
-                    _addDLL = new
+                    response = new
                     {
                         Command = "GetSoftwareInfoR",
                         SoftwareInfo = RDDll.GetSoftwareInfoRD() + "#" + SoldeTo.Utility.GetProductname() + " " + SoldeTo.Utility.GetProductVersion() + "#" + RDDll.getSoftwareInfoZD(),
@@ -385,7 +385,7 @@ namespace webSocketBehavior
                     };
 
 
-                Send(JsonConvert.SerializeObject(_addDLL));
+                Send(JsonConvert.SerializeObject(response));
             }
 
             if ((string)jsonObject["Command"] == "GetReaderID")
@@ -393,13 +393,13 @@ namespace webSocketBehavior
                 if (global.Global_Readername != null)
                 {
                     string readerID = RDDll.GetRidDD();
-                    var _addDLL = new { Command = "GetReaderIDR", ReaderID = readerID, ErrorCode = RDDll.ErrorCode };
-                    Send(JsonConvert.SerializeObject(_addDLL));
+                    var response = new { Command = "GetReaderIDR", ReaderID = readerID, ErrorCode = RDDll.ErrorCode };
+                    Send(JsonConvert.SerializeObject(response));
                 }
                 else
                 {
-                    var _addDLL = new { Command = "GetReaderIDR", ReaderID = "", ErrorCode = -3 };
-                    Send(JsonConvert.SerializeObject(_addDLL));
+                    var response = new { Command = "GetReaderIDR", ReaderID = "", ErrorCode = -3 };
+                    Send(JsonConvert.SerializeObject(response));
                 }
             }
 
@@ -707,8 +707,8 @@ namespace webSocketBehavior
         {
             try
             {
-                var _addDLL = new { Command = "CardStatusChangeE", ReaderName = readerName, Cardstatus = Cardstatus };
-                Send(JsonConvert.SerializeObject(_addDLL));
+                var response = new { Command = "CardStatusChangeE", ReaderName = readerName, Cardstatus = Cardstatus };
+                Send(JsonConvert.SerializeObject(response));
             }
             catch (Exception ex)
             {
@@ -720,8 +720,8 @@ namespace webSocketBehavior
         {
             try
             {
-                var _addDLL = new { Command = "AutoSelectReaderE", ReaderName = readerName, intCardInsert = intCardInsert };
-                Send(JsonConvert.SerializeObject(_addDLL));
+                var response = new { Command = "AutoSelectReaderE", ReaderName = readerName, intCardInsert = intCardInsert };
+                Send(JsonConvert.SerializeObject(response));
             }
             catch (Exception ex)
             {
@@ -743,9 +743,9 @@ namespace webSocketBehavior
             {
                 photo = Convert.ToBase64String(bytesPhoto);
             }
-            object _addDLL = null;
+            object response = null;
             if (!global.Z_Mode)
-                _addDLL = new
+                response = new
                 {
                     Command = CMDName,
                     IDNumber = NIDNumber,
@@ -755,7 +755,7 @@ namespace webSocketBehavior
                     ErrorCode = errorCode
                 };
             if (global.Z_Mode)
-                _addDLL = new
+                response = new
                 {
                     Command = CMDName,
                     IDNumber = NIDNumber,
@@ -766,7 +766,7 @@ namespace webSocketBehavior
                     ErrorCode = errorCode
                 };
 
-            Send(JsonConvert.SerializeObject(_addDLL));
+            Send(JsonConvert.SerializeObject(response));
 
             if (CMDName == "ReadIDCardR")
                 readerBusy_flag = false;
@@ -792,15 +792,15 @@ namespace webSocketBehavior
             {
                 _ProductName = "VELTEVIK Agent" + " " + SoldeTo.Utility.GetProductVersion();
             }
-            var _addDLL = new { Command = "AgentStatusE", ProductName = _ProductName, ASTatus = status };
-            Send(JsonConvert.SerializeObject(_addDLL));
+            var response = new { Command = "AgentStatusE", ProductName = _ProductName, ASTatus = status };
+            Send(JsonConvert.SerializeObject(response));
         }
 
         public void OnCardLoadProgress(int progress, int status)
         {
             _Progress = progress;
-            var _addDLL = new { Command = "ReadingProgressE", Progress = progress, ASTatus = status };
-            Send(JsonConvert.SerializeObject(_addDLL));
+            var response = new { Command = "ReadingProgressE", Progress = progress, ASTatus = status };
+            Send(JsonConvert.SerializeObject(response));
             if (global.debugFlag)
                 Console.WriteLine("LoadProgress: " + progress.ToString() + "%");
         }
