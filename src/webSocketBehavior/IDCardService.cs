@@ -558,7 +558,7 @@ namespace webSocketBehavior
             }
         }
 
-        private void chack_jsparameter(JObject jsObj, string[] commandList)
+        private void check_jsparameter(JObject jsObj, string[] commandList)
         {
             int i = 0;
             string[] _allJsobject = new string[jsObj.Count];
