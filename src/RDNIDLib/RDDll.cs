@@ -99,13 +99,13 @@ namespace RDNIDLib
         {
             byte[] readerList = new byte[2048];
             int readerListSize = readerList.Length;
-            int TargetReader = 0;
-            int a = RDNIDWRAPPER.RDNID.getReaderListRD(readerList, readerListSize);
+            int readerCount = 0;
+            int result = RDNIDWRAPPER.RDNID.getReaderListRD(readerList, readerListSize);
             // Zero or a negative value means no readers or an error. The method returns null and
             // keeps the code.
-            if (a <= 0)
+            if (result <= 0)
             {
-                ErrorCode = a;
+                ErrorCode = result;
                 return null;
             }
             else
@@ -126,16 +126,16 @@ namespace RDNIDLib
                         // "ACS".
                         if (slist[i].ToLower().Contains(it))
                         {
-                            newlist0[TargetReader] = slist[i];
-                            TargetReader = TargetReader + 1;
+                            newlist0[readerCount] = slist[i];
+                            readerCount = readerCount + 1;
                             break;
                         }
                     }
                 }
 
-                string[] newlist = new string[TargetReader];
-                Array.Copy(newlist0, newlist, TargetReader);
-                ErrorCode = TargetReader;
+                string[] newlist = new string[readerCount];
+                Array.Copy(newlist0, newlist, readerCount);
+                ErrorCode = readerCount;
                 return newlist;
             }
         }
@@ -147,9 +147,9 @@ namespace RDNIDLib
         {
             byte[] readerList = new byte[2048];
             int readerListSize = readerList.Length;
-            int a = RDNIDWRAPPER.RDNID.getReaderListRD(readerList, readerListSize);
-            ErrorCode = a;
-            if (a <= 0)
+            int result = RDNIDWRAPPER.RDNID.getReaderListRD(readerList, readerListSize);
+            ErrorCode = result;
+            if (result <= 0)
             {
                 return "";
             }
@@ -180,30 +180,30 @@ namespace RDNIDLib
 
         public static int deselectReader()
         {
-            int a = RDNIDWRAPPER.RDNID.deselectReaderRD(mCard);
-            ErrorCode = a;
+            int errCode = RDNIDWRAPPER.RDNID.deselectReaderRD(mCard);
+            ErrorCode = errCode;
             if (ErrorCode == 0)
             { Select_Reader = false; }
             
-            return a;
+            return errCode;
         }
 
         public static int connectCard()
         {
-            int a = RDNIDWRAPPER.RDNID.connectCardRD(mCard);
-            ErrorCode= a;
+            int errCode = RDNIDWRAPPER.RDNID.connectCardRD(mCard);
+            ErrorCode = errCode;
             if (ErrorCode == 0)
             { connect_card = true; }
-            return a;
+            return errCode;
         }
         public static int disconnectCard()
         {
-            int a = RDNIDWRAPPER.RDNID.disconnectCardRD(mCard);
-            ErrorCode = a;
+            int errCode = RDNIDWRAPPER.RDNID.disconnectCardRD(mCard);
+            ErrorCode = errCode;
             if (ErrorCode == 0)
             { connect_card = false; }
             
-            return a;
+            return errCode;
         }
 
         public static string getNIDNumber()
