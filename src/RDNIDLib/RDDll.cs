@@ -11,7 +11,7 @@ namespace RDNIDLib
     class RDDll
     {
         #region parameter
-        static IntPtr mNIDLibHandle = (IntPtr)0;
+        static IntPtr mNIDLibHandle = IntPtr.Zero;
         public static int ErrorCode = 0;
         public static IntPtr mCard;
 
@@ -233,8 +233,7 @@ namespace RDNIDLib
 
         public static string GetAText()
         {
-            byte[] AData = null;
-            AData = new byte[1024];
+            byte[] AData = new byte[1024];
 
             int errCode = RDNIDWRAPPER.RDNID.getATextDD(mCard, AData, (AData.Length));
             ErrorCode = errCode;
@@ -330,10 +329,8 @@ namespace RDNIDLib
         public static string GetSTextZD()
         {
 
-            byte[] sinfo = new byte[1024];
+            byte[] sinfo = String2Byte("STextD");
             byte[] pText = new byte[1024];
-            string data = "STextD";
-            sinfo = String2Byte(data);
 
             int errCode = RDNIDWRAPPER.RDNID.getSTextZD(mCard, sinfo, pText);
             ErrorCode = errCode;
