@@ -20,7 +20,7 @@ namespace SoldeTo
         public static IntPtr Online_32x32 =VELTEVIK.Properties.Resources.TDKAgen_HawkEye_Online_32x32.GetHicon();
         public static IntPtr Pause_32x32 =VELTEVIK.Properties.Resources.TDKAgen_HawkEye_Pause_32x32.GetHicon();
 
-		static     	 private bool isNumber(string s)
+		private static bool isNumber(string s)
 		{
 			for (int i = 0; i < s.Length; i++)
 				if (!Char.IsDigit(s[i])) return false;
