@@ -9,7 +9,7 @@ namespace SoldeTo
 	{
 
 		public const string path = "/SolsaDex";
-		public const Int32 _port = 14820;
+		public const Int32 defaultPort = 14820;
 		public const string appfileName = "SolsaDex";
 
 		/// <summary>
@@ -68,7 +68,7 @@ namespace SoldeTo
 					// Add appname to the file.
 					fs.Write(info, 0, info.Length);
 
-					info = new UTF8Encoding(true).GetBytes("\r\nPort:"+_port.ToString());
+					info = new UTF8Encoding(true).GetBytes("\r\nPort:"+defaultPort.ToString());
 					// Add Port to the file.
 					fs.Write(info, 0, info.Length);
 					info = new UTF8Encoding(true).GetBytes("\r\nAutoStart:1");
@@ -159,17 +159,17 @@ namespace SoldeTo
 								}
 								else
 								{
-									VELTEVIK.@global.glport=_port;
+									VELTEVIK.@global.glport=defaultPort;
 									// At this point the autostart and licence flags have not been
 									// read from the file yet, so the rewrite stores their current
 									// global values.
-									Saveconfig(Application.StartupPath+"\\"+appfileName+".conf",_port.ToString(),VELTEVIK.@global.glAutoRunApp.ToString(),VELTEVIK.@global.AutoUpdateLicense_Flag.ToString());
+									Saveconfig(Application.StartupPath+"\\"+appfileName+".conf",defaultPort.ToString(),VELTEVIK.@global.glAutoRunApp.ToString(),VELTEVIK.@global.AutoUpdateLicense_Flag.ToString());
 								}
 							}
 							else
 							{
-								VELTEVIK.@global.glport=_port;
-								Saveconfig(Application.StartupPath+"\\"+appfileName+".conf", _port.ToString() , VELTEVIK.@global.glAutoRunApp.ToString(),VELTEVIK.@global.AutoUpdateLicense_Flag.ToString());
+								VELTEVIK.@global.glport=defaultPort;
+								Saveconfig(Application.StartupPath+"\\"+appfileName+".conf", defaultPort.ToString() , VELTEVIK.@global.glAutoRunApp.ToString(),VELTEVIK.@global.AutoUpdateLicense_Flag.ToString());
 							}
 
 							string[] apprunstart = info[2].Split(':');

@@ -9,7 +9,7 @@ namespace VELTEVIK
         public static bool debugFlag = false;
 
         // SolsaDex.conf
-        public static int glport = SoldeTo.Utility._port;
+        public static int glport = SoldeTo.Utility.defaultPort;
         public static int glAutoRunApp = 1;
         public static int AutoUpdateLicense_Flag = 1;
 

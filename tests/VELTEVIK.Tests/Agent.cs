@@ -76,7 +76,7 @@ namespace VELTEVIK.Tests
     /// </summary>
     public class Page : IDisposable
     {
-        readonly WebSocket socket = new WebSocket("ws://localhost:" + SoldeTo.Utility._port + SoldeTo.Utility.path);
+        readonly WebSocket socket = new WebSocket("ws://localhost:" + SoldeTo.Utility.defaultPort + SoldeTo.Utility.path);
         readonly BlockingCollection<JObject> received = new BlockingCollection<JObject>();
         public readonly JObject Status;
 
