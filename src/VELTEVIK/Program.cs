@@ -29,11 +29,11 @@ namespace VELTEVIK
                     return;
                 }
 
-                bool mutex;
-                // Takes ownership at creation; mutex is false when another process already holds
-                // "SolsaDex", which blocks a second copy.
-                System.Threading.Mutex M = new System.Threading.Mutex(true, "SolsaDex", out mutex);
-                if (mutex == false)
+                bool createdNew;
+                // Takes ownership at creation; createdNew is false when another process already
+                // holds "SolsaDex", which blocks a second copy.
+                System.Threading.Mutex mutex = new System.Threading.Mutex(true, "SolsaDex", out createdNew);
+                if (createdNew == false)
                 {
                     MessageBox.Show(Application.ProductName + " is running!", Application.ProductName + " - Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
@@ -45,7 +45,7 @@ namespace VELTEVIK
 
                 // Keeps the mutex reachable until the window closes; without it the GC could
                 // collect it early and let a second instance start.
-                System.GC.KeepAlive(M);
+                System.GC.KeepAlive(mutex);
             }
         }
     }
