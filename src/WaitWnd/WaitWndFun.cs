@@ -53,8 +53,7 @@ namespace WaitWnd
 
         void LoadingProcessEx(object parent)
         {
-            Form f = parent as Form;
-            loadingForm = new VELTEVIK.FrmLoading(f);
+            loadingForm = new VELTEVIK.FrmLoading(parent as Form);
             loadingForm.Shown += delegate { loadingShown.Set(); };
             loadingForm.ShowDialog();
         }
